@@ -30,6 +30,21 @@ namespace RalreDor.OutSpoken
         private Items _inboxItems;
 
         /// <summary>
+        /// Loads the saved preferences and speech model and listens for mail added to the Inbox.
+        /// </summary>
+        public NewMailHandler(OutlookHandler application)
+        {
+            string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "OutSpoken");
+            Directory.CreateDirectory(dataFolder);
+            _preferencesFile = Path.Combine(dataFolder, "Preferences.dat");
+            _dataFile = Path.Combine(dataFolder, "SpeechModel.dat");
+            InitializePreferences();
+            ReadModel();
+            _inboxItems = application.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Items;
+            _inboxItems.ItemAdd += new ItemsEvents_ItemAddEventHandler(InboxFolderItemAdded);
+        }
+
+        /// <summary>
         /// Returns user preferences.
         /// </summary>
         public Preferences UserPreferences

@@ -190,6 +190,29 @@ namespace RalreDor.OutSpoken
             _eventTracker = null;
         }
 
+        private void CreateMenu()
+        {
+            _addinMenu = (CommandBarPopup)this.ActiveExplorer().CommandBars.ActiveMenuBar.Controls.Add(MsoControlType.msoControlPopup, missing, missing, missing, true);
+            _addinMenu.Caption = "OutSpoken";
+            // FaceId 1664 shows a saved preference that is on, 1 one that is off.
+            _readSubjectButton = AddButton("Read Subject", ReadSubjectButtonClick);
+            _readSubjectButton.FaceId = _eventTracker.ReadSubject ? 1664 : 1;
+            _readSenderButton = AddButton("Read Sender", ReadSenderButtonClick);
+            _readSenderButton.FaceId = _eventTracker.ReadSender ? 1664 : 1;
+            _muteButton = AddButton("Mute", ToggleMute);
+            _muteButton.FaceId = 1;
+            _userInfoButton = AddButton("User Info", UserInfoButtonClick);
+            AddButton("Train Model", TrainModel);
+        }
+
+        private CommandBarButton AddButton(string caption, _CommandBarButtonEvents_ClickEventHandler click)
+        {
+            CommandBarButton button = (CommandBarButton)_addinMenu.Controls.Add(MsoControlType.msoControlButton, missing, missing, missing, true);
+            button.Caption = caption;
+            button.Click += click;
+            return button;
+        }
+
         private void RemoveMenu()
         {
             // Passing true to Delete removes the popup only for this session, so it is rebuilt by
