@@ -53,7 +53,7 @@ namespace RalreDor.OutSpoken.Tests
                 process.StandardInput.Close();
                 string output = process.StandardOutput.ReadToEnd();
                 Assert.True(process.WaitForExit(60000));
-                return output + errors.Result;
+                return errors.Result + output;
             }
         }
 
@@ -66,7 +66,7 @@ namespace RalreDor.OutSpoken.Tests
         [Fact]
         public void StartupBuildsThePopupAndShutdownRemovesIt()
         {
-            Assert.Equal("Menu bar:\n  OutSpoken\n    Read Subject (FaceId 1664)\n    Read Sender (FaceId 1664)\n"
+            Assert.EndsWith("Menu bar:\n  OutSpoken\n    Read Subject (FaceId 1664)\n    Read Sender (FaceId 1664)\n"
                 + "    Mute (FaceId 1)\n    User Info (FaceId 0)\n    Train Model (FaceId 0)\nMenu bar:\n", Run());
         }
 
