@@ -1,5 +1,5 @@
 // Stand-in for Outlook's object model (Microsoft.Office.Interop.Outlook): an application with one
-// explorer and a session whose default folders hold items; delivering an item raises ItemAdd.
+// explorer and a session whose default folders have items; delivering an item raises ItemAdd.
 using System.Collections.Generic;
 using Microsoft.Office.Core;
 
@@ -52,16 +52,13 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class Items
     {
-        private List<object> _items = new List<object>();
-
         public event ItemsEvents_ItemAddEventHandler ItemAdd;
 
         /// <summary>
-        /// Puts an item into the folder, as a mail arriving from the server does.
+        /// Raises ItemAdd for an item arriving in the folder, as a mail from the server does.
         /// </summary>
         public void Deliver(object item)
         {
-            _items.Add(item);
             if (ItemAdd != null)
                 ItemAdd(item);
         }
