@@ -32,8 +32,8 @@ namespace RalreDor.OutSpoken
 
         public override void Install(System.Collections.IDictionary stateSaver)
         {
-            // The base install runs first; a failure in the security step shows the error and
-            // rolls back instead of propagating.
+            // The base install runs first; a failure in the security step shows the error, rolls
+            // back and propagates, so the setup fails instead of committing.
             base.Install(stateSaver);
             try
             {
@@ -43,6 +43,7 @@ namespace RalreDor.OutSpoken
             {
                 MessageBox.Show(ex.ToString(), "Install Error");
                 this.Rollback(stateSaver);
+                throw;
             }
         }
 
@@ -139,9 +140,9 @@ namespace RalreDor.OutSpoken
             {
                 string assemblyPath = Context.Parameters["assemblypath"];
 
-                // Appends the wildcard segment, so a path p becomes p\* for the URL membership
-                // condition.
-                string installPath = Path.Combine(assemblyPath, "*");
+                // The assembly file's folder with a wildcard segment, so C:\App\OutSpoken.dll
+                // becomes C:\App\* for the URL membership condition.
+                string installPath = Path.Combine(Path.GetDirectoryName(assemblyPath), "*");
 
                 return installPath;
             }

@@ -106,18 +106,22 @@ namespace RalreDor.OutSpoken.PhraseGenerator
             // for slot lookups to match.
             stack.Push("*");
             
-            // Loops until "~" is drawn; if no model ever yields "~", this never returns.
+            // Loops until "~" is drawn or neither slot knows the context, as after the last of
+            // tokens that do not end with "~".
             while(token != "~")
             {                
                 int currentGram = 0;
                 token = string.Empty;
                 //select next word
-                while(token.Length == 0 && currentGram < _maxGrams)
+                while(string.IsNullOrEmpty(token) && currentGram < _maxGrams)
                 {
                     token = _models[currentGram].GetToken(stack.Top(_maxGrams - currentGram));
                     currentGram++;
                 }                
                                 
+                if (token == null)
+                    break;
+
                 if (token.Trim().Length > 0)
                     stack.Push(token);
 

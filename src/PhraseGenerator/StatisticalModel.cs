@@ -23,6 +23,11 @@ namespace RalreDor.OutSpoken.PhraseGenerator
         /// Starts dirty so the first GetToken computes statistics even when no token was added.
         /// </summary>
         private bool _isDirty = true;
+        /// <summary>
+        /// Shared by every model, so draws made within one clock tick still differ; locked, like
+        /// the statistics.
+        /// </summary>
+        private static Random _random = new Random();
 
         /// <summary>
         /// Initializes a new instance of the StatisticalModel class
@@ -68,18 +73,19 @@ namespace RalreDor.OutSpoken.PhraseGenerator
         /// probability distribution.
         /// </summary>
         /// <param name="prior">Prior token.</param>
-        /// <returns>Selected token.</returns>
+        /// <returns>Selected token, or null when the prior is unknown.</returns>
         public string GetToken(string prior)
         {
-            if (_isDirty)
-                ComputeStatistics();
+            // Mails speak on several threads at once, so one thread computes and the rest wait.
+            lock (_priors)
+                if (_isDirty)
+                    ComputeStatistics();
             if (_normalizedModel.ContainsKey(prior))
             {
                 Hashtable tokenModel = (Hashtable)_normalizedModel[prior];
-                // A new Random is seeded from the clock on each call, so calls made within the
-                // same tick can return the same token.
-                Random random = new Random();
-                double probability = random.NextDouble();
+                double probability;
+                lock (_random)
+                    probability = _random.NextDouble();
                 double cumulative = 0.0;
                 foreach (string token in tokenModel.Keys)
                 {
@@ -89,12 +95,11 @@ namespace RalreDor.OutSpoken.PhraseGenerator
                     // range maps to but not its width.
                     if (cumulative >= probability) return token;
                 }
-                // Reached only when rounding leaves the running sum just below the draw; an
-                // unknown prior also yields an empty string.
+                // Reached only when rounding leaves the running sum just below the draw.
                 return string.Empty;
             }
             else
-                return string.Empty;
+                return null;
         }
 
         private void ComputeStatistics()

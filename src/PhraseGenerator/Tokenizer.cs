@@ -24,8 +24,8 @@ namespace RalreDor.OutSpoken.PhraseGenerator
             text = ScrubLineBreaks(text);
             // split based on spaces        
             Regex spaceFinder = new Regex(" +");
-            // Runs of spaces collapse into one split; leading or trailing spaces still yield empty
-            // tokens.
+            // Runs of spaces collapse into one split; text ending in a line break still yields an
+            // empty last token.
             return spaceFinder.Split(text.ToLower(CultureInfo.CurrentCulture));
         }
 
@@ -45,7 +45,10 @@ namespace RalreDor.OutSpoken.PhraseGenerator
             foreach (string lineBreak in lineBreaks)
                 text = text.Replace(lineBreak, " ~ * ");
             // The leading "*" gives the first word a start prior, and each line break emits "~"
-            // then "*" to end one line and start the next.
+            // then "*" to end one line and start the next; a last line with no line break after
+            // it is ended with "~" too.
+            if (!text.TrimEnd(' ').EndsWith("~ *", StringComparison.Ordinal))
+                text += " ~";
             return "* " + text;
         }
 
