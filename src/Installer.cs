@@ -104,11 +104,8 @@ namespace RalreDor.OutSpoken
 
         private CodeGroup GetCodeGroup(PolicyLevel policyLevel)
         {
-            CodeGroup codeGroup;
-
-            foreach (CodeGroup codeGroup_loopVariable in policyLevel.RootCodeGroup.Children)
+            foreach (CodeGroup codeGroup in policyLevel.RootCodeGroup.Children)
             {
-                codeGroup = codeGroup_loopVariable;
                 // Names are compared ordinally with CompareTo; a child group with a null name
                 // would throw here.
                 if ((codeGroup.Name.CompareTo(this.CodeGroupName) == 0))
