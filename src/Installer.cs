@@ -106,8 +106,8 @@ namespace RalreDor.OutSpoken
         {
             foreach (CodeGroup codeGroup in policyLevel.RootCodeGroup.Children)
             {
-                // Names are compared ordinally with CompareTo; a child group with a null name
-                // would throw here.
+                // Names are compared with CompareTo, by the current culture; a child group with a
+                // null name would throw here.
                 if ((codeGroup.Name.CompareTo(this.CodeGroupName) == 0))
                 {
                     return codeGroup;
